@@ -128,7 +128,7 @@ namespace Animation.Serialization
         /// Defaults to all channels set in the low 32 bits; held as a long, so values above the int
         /// range survive the round trip.
         /// </summary>
-        [ProtoMember(5)] public long colorBits = 0xffffffff;
+        [ProtoMember(5, IsRequired = true)] public long colorBits = 0xffffffff;
 
         public PD_AnimFramePart() { }
     }
@@ -154,8 +154,8 @@ namespace Animation.Serialization
             [ProtoMember(1)] public float x;
             [ProtoMember(2)] public float y;
             [ProtoMember(3)] public float rotation;
-            [ProtoMember(4)] public float sx;
-            [ProtoMember(5)] public float sy;
+            [ProtoMember(4, IsRequired = true)] public float sx;
+            [ProtoMember(5, IsRequired = true)] public float sy;
 
             /// <summary>
             /// Defaults to the origin with no rotation and unit scale, since a zero scale would

@@ -55,10 +55,13 @@ public class AnimationTests
         var locator = new PD_AnimLocator("hand", 1) { pos = new PD_AnimLocator.Pos(3, 4, 90, 2, 0.5f) };
         var walk = new PD_Anim("walk", new List<PD_AnimFramePart> { part }, new List<PD_AnimLocator> { locator }, 12);
         var idle = new PD_Anim("idle", (List<PD_AnimFrame>)null, null, 30);
+        var hidden = new PD_AnimLocator("hidden", 0) { pos = new PD_AnimLocator.Pos(0, 0, 0, 0, 0) };
+        var fade = new PD_Anim("fade", new List<PD_AnimFramePart> { new PD_AnimFramePart { colorBits = 0 } },
+            new List<PD_AnimLocator> { hidden }, 24);
 
-        var read = RoundTrip(new PD_AnimCollection(new List<PD_Anim> { walk, idle }));
+        var read = RoundTrip(new PD_AnimCollection(new List<PD_Anim> { walk, idle, fade }));
 
-        Assert.Equal(2, read.animations.Count);
+        Assert.Equal(3, read.animations.Count);
         var w = read.animations[0];
         Assert.Equal("walk", w.name);
         Assert.Equal(12, w.fps);
@@ -80,6 +83,11 @@ public class AnimationTests
         Assert.Equal(30, i.fps);
         Assert.Empty(i.frames);
         Assert.Empty(i.locators);
+
+        var f = read.animations[2];
+        Assert.Equal(0, Assert.Single(Assert.Single(f.frames).parts).colorBits);
+        var h = Assert.Single(f.locators).pos;
+        Assert.Equal(new float[] { 0, 0 }, new[] { h.sx, h.sy });
     }
 
     [Fact]
