@@ -54,27 +54,27 @@ namespace Animation.Serialization
         /// </summary>
         static List<PD_AnimFrame> getFramesFor(List<PD_AnimFramePart> parts)
         {
-            var l = new List<List<PD_AnimFramePart>>();
+            var partsByFrame = new List<List<PD_AnimFramePart>>();
             foreach (var p in parts)
             {
                 var index = p.frame;
-                if (index >= l.Count)
+                if (index >= partsByFrame.Count)
                 {
                     // Pads up to and including index, so the parts list can be indexed directly;
                     // parts keep their input order within a frame.
-                    for (int i = l.Count; i <= index; i++)
+                    for (int i = partsByFrame.Count; i <= index; i++)
                     {
-                        l.Add(new List<PD_AnimFramePart>());
+                        partsByFrame.Add(new List<PD_AnimFramePart>());
                     }
                 }
-                l[index].Add(p);
+                partsByFrame[index].Add(p);
             }
-            var r = new List<PD_AnimFrame>(l.Count);
-            for (int i = 0; i < l.Count; i++)
+            var frames = new List<PD_AnimFrame>(partsByFrame.Count);
+            for (int i = 0; i < partsByFrame.Count; i++)
             {
-                r.Add(new PD_AnimFrame(i, l[i]));
+                frames.Add(new PD_AnimFrame(i, partsByFrame[i]));
             }
-            return r;
+            return frames;
         }
     }
 
