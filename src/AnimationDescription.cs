@@ -114,11 +114,11 @@ namespace Animation.Serialization
         [ProtoMember(3)] public short layer; // the heirarchy level (depth) at which this part exists
 
         // Part info
-        [ProtoMember(10)] public float a;
         /// <summary>
         /// a, b, c, d, tx, ty are read here as the six values of a 2D affine matrix, with tx and ty
         /// the translation.
         /// </summary>
+        [ProtoMember(10)] public float a;
         [ProtoMember(11)] public float b;
         [ProtoMember(12)] public float c;
         [ProtoMember(13)] public float d;
